@@ -1,0 +1,51 @@
+using System;
+using System.Data.SqlClient;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using BuildMELVALIN;
+using BuildMELVALIN.Model;
+using TOOL;
+
+namespace MELVALIN
+{
+    public class CreatHtml : System.Web.UI.Page
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            if (!Page.IsPostBack)
+            {
+                string idStr = Request.QueryString["idval"];
+                if (!string.IsNullOrEmpty(idStr))
+                {
+                    Response.Write(CreatePageHtml(int.Parse(idStr)));
+                    CreateIndexHtml();
+                }
+
+            }
+        }
+        protected bool CreatePageHtml(int articleID)
+        {
+            bool result = false;
+            result = new BuildHtml().CreatePageHtml(articleID);
+            return result;
+        }
+        protected bool CreateListHtml(int listID)
+        {
+            bool result = false;
+            result = new BuildHtml().CreateListHtml(listID);
+            return result;
+        }
+        protected bool CreateIndexHtml()
+        {
+            bool result = false;
+            result = new BuildHtml().CreateIndexHtml();
+            return result;
+        }
+    }
+}
