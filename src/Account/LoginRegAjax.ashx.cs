@@ -57,7 +57,7 @@ namespace MELVALIN
                         ////////////////登录的结束处///////
                         ///////////////检查注册信息//////
                         case "GetReg":
-                            returnStr = "";
+                            returnStr = GetLogin(context.Request["mobile"], context.Request["pwd"], context.Request["realname"]);
                             break;
                         ////////////////检查注册信息的结束处///////
                         //////////////注销登录状态//////
@@ -305,12 +305,22 @@ namespace MELVALIN
             if (!string.IsNullOrEmpty(mobile) && !string.IsNullOrEmpty(password))
             {
                 //判断下，是否已经存在了这个手机号
+                DBClass.connString = BuildConfig.connStringLms;
                 string mobileSql = mobile.Replace("'", "''");
                 DataTable dtTemp = DBClass.ExecuteDataTable("select top 1 * from Student where S_Telephone='" + mobileSql + "' or S_Name='" + mobileSql + "' order by S_LastLogin desc");
                 if (dtTemp.Rows.Count > 0)
                 {
                     returnStr = "{\"Status\":\"0\",\"Return\":\"已注册\"}";
                 }
+                else
+                {
+                    DBClass.ExecuteNonQuery("insert into Student(S_Name,S_PassWord,S_RealName,S_Telephone,S_LastLogin) values(N'" + mobileSql + "',N'" + password.Replace("'", "''") + "',N'" + (realname ?? "").Replace("'", "''") + "',N'" + mobileSql + "',getdate())", null, CommandType.Text);
+                    returnStr = "{\"Status\":\"1\",\"Return\":\"注册成功\"}";
+                }
+            }
+            else
+            {
+                returnStr = "{\"Status\":\"-1\",\"Return\":\"注册失败\"}";
             }
             return returnStr;
         }

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="LoginRegAjax.ashx.cs" Class="MELVALIN.LoginRegAjax" %>

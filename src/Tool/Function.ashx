@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="Function.ashx.cs" Class="MELVALIN.Function" %>

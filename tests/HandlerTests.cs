@@ -1,0 +1,80 @@
+using System.Globalization;
+using System.Threading;
+using Xunit;
+
+namespace MELVALIN.Tests
+{
+    [Collection("site")]
+    public class HandlerTests
+    {
+        private const string Account = "Account/LoginRegAjax.ashx?";
+
+        [Fact]
+        public void LogOutClearsTheLogin()
+        {
+            Assert.Equal("{\"Status\":\"1\",\"Return\":\"退出成功\"}", SiteFixture.Get(Account + "func=LogOut"));
+        }
+
+        [Fact]
+        public void MissingOrUnknownFuncIsIllegal()
+        {
+            const string illegal = "{\"Status\":\"-1\",\"Return\":\"非法参数\"}";
+            Assert.Equal(illegal, SiteFixture.Get(Account));
+            Assert.Equal(illegal, SiteFixture.Get(Account + "func=Nothing"));
+            Assert.Equal(illegal, SiteFixture.Get("Tool/Function.ashx"));
+            Assert.Equal(illegal, SiteFixture.Get("Tool/Function.ashx?func=Nothing"));
+        }
+    }
+
+    public class CheckTests
+    {
+        [Fact]
+        public void MobilePhoneNumbers()
+        {
+            Assert.True(LoginRegAjax.IsMobilePhoneNumber("13812345678"));
+            Assert.True(Function.IsMobilePhoneNumber("+8613812345678"));
+            Assert.False(LoginRegAjax.IsMobilePhoneNumber("12812345678"));
+            Assert.False(Function.IsMobilePhoneNumber("1381234567"));
+        }
+
+        [Fact]
+        public void IdCard18NeedsItsCheckDigit()
+        {
+            Assert.True(LoginRegAjax.IsIDCard18("11010519491231002X"));
+            Assert.True(Function.IsIDCard("11010519491231002x"));
+            Assert.False(LoginRegAjax.IsIDCard18("110105194912310021"));
+            Assert.False(Function.IsIDCard18("11010519491331002X"));
+            Assert.False(LoginRegAjax.IsIDCard18("99010519491231002X"));
+        }
+
+        [Fact]
+        public void IdCard15ReadsItsDateInZhCn()
+        {
+            CultureInfo before = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("zh-CN");
+            try
+            {
+                Assert.True(LoginRegAjax.IsIDCard15("110101750101001"));
+                Assert.True(Function.IsIDCard("110101751231001"));
+                Assert.False(LoginRegAjax.IsIDCard15("110101751301001"));
+                Assert.False(Function.IsIDCard15("990101750101001"));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = before;
+            }
+        }
+
+        [Fact]
+        public void EmailZipCodeAndLength()
+        {
+            Assert.True(LoginRegAjax.IsEmail("li.ming@example.com"));
+            Assert.False(Function.IsEmail("li.ming@example"));
+            Assert.True(LoginRegAjax.IsZipCode("100101"));
+            Assert.False(Function.IsZipCode("10010a"));
+            Assert.True(LoginRegAjax.IsStringLengthByInclude("远航ab1", true, true, true, 1, 5));
+            Assert.False(Function.IsStringLengthByInclude("远航ab1", true, true, false, 1, 5));
+            Assert.False(LoginRegAjax.IsStringLengthByInclude("abc", false, false, false, 1, 5));
+        }
+    }
+}

@@ -1,0 +1,78 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Text;
+using Xunit;
+
+namespace MELVALIN.Tests
+{
+    /// <summary>
+    /// Starts the site with the README's command before the tests and stops it after them.
+    /// </summary>
+    public class SiteFixture : IDisposable
+    {
+        public const string Address = "http://127.0.0.1:18080/";
+        public static readonly string Root = FindRoot();
+
+        public SiteFixture()
+        {
+            string output = Run("start.sh");
+            Assert.True(output.Contains(Address), output);
+        }
+
+        public void Dispose()
+        {
+            Run("start.sh stop");
+        }
+
+        private static string FindRoot()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "start.sh")))
+            {
+                dir = Path.GetDirectoryName(dir);
+            }
+            return dir;
+        }
+
+        private static string Run(string args)
+        {
+            ProcessStartInfo info = new ProcessStartInfo("bash", args);
+            info.WorkingDirectory = Root;
+            info.UseShellExecute = false;
+            info.RedirectStandardOutput = true;
+            using (Process p = Process.Start(info))
+            {
+                string output = p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+                return output;
+            }
+        }
+
+        /// <summary>
+        /// GET of a path of the site; the response's headers come back in headers.
+        /// </summary>
+        public static string Get(string path, out WebHeaderCollection headers)
+        {
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(Address + path);
+            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+            using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+            {
+                headers = response.Headers;
+                return reader.ReadToEnd();
+            }
+        }
+
+        public static string Get(string path)
+        {
+            WebHeaderCollection headers;
+            return Get(path, out headers);
+        }
+    }
+
+    [CollectionDefinition("site")]
+    public class SiteCollection : ICollectionFixture<SiteFixture>
+    {
+    }
+}
