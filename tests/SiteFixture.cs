@@ -1,4 +1,5 @@
 using System;
+using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -61,6 +62,19 @@ namespace MELVALIN.Tests
             {
                 headers = response.Headers;
                 return reader.ReadToEnd();
+            }
+        }
+
+        /// <summary>
+        /// Runs T-SQL on the site's database; the first value of its result, if any.
+        /// </summary>
+        public static object Sql(string sql)
+        {
+            using (SqlConnection conn = new SqlConnection("Data Source=127.0.0.1,14330;Initial Catalog=MELVALIN;User ID=melvalin;Password=melvalin"))
+            using (SqlCommand cmd = new SqlCommand(sql, conn))
+            {
+                conn.Open();
+                return cmd.ExecuteScalar();
             }
         }
 
