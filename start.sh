@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Builds the site and its stand-ins and starts them in the background: the SQL Server stand-in (loading the schema
-# and any .sql files named on the command line), then the site, fastcgi-mono-server4 behind nginx, on
-# http://127.0.0.1:18080/. "./start.sh stop" stops them.
+# and any .sql files named on the command line), the SMS gateway and exam portal stand-ins, then the site,
+# fastcgi-mono-server4 behind nginx, on http://127.0.0.1:18080/. "./start.sh stop" stops them.
 set -e
 cd "$(dirname "$0")"
 mkdir -p run
@@ -18,6 +18,9 @@ wait_port() {
 setsid dotnet stubs/bin/Stubs.dll sql 14330 src/App_Data/MELVALIN.sql "$@" > run/sqlserver.log 2>&1 &
 echo $! > run/sqlserver.pid
 wait_port 14330
+setsid dotnet stubs/bin/Stubs.dll http 18091 stubs/accounts.txt run/sms.log > run/portal.log 2>&1 &
+echo $! > run/portal.pid
+wait_port 18091
 setsid fastcgi-mono-server4 /applications=/:"$PWD/src/" /socket=tcp:127.0.0.1:19000 > run/fastcgi.log 2>&1 &
 echo $! > run/fastcgi.pid
 wait_port 19000

@@ -183,7 +183,7 @@ namespace MELVALIN
             try
             {
                 //先在网站上验证是否存在该员工号
-                string url = "http://www.exam-portal.example/web/Check/CheckCurent.asp";
+                string url = System.Configuration.ConfigurationManager.AppSettings["ExamPortal"] + "/web/Check/CheckCurent.asp";
                 string paramStr = "Field_UserName=" + username + "&Field_PassWord=" + password + "&S_Login=5";
                 returnStr = "{\"Status\":\"1\",\"Return\":\"" + GetPostContent(url, paramStr, Encoding.UTF8).Substring(0, 1) + "\"}";
             }
