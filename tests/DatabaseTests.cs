@@ -16,19 +16,28 @@ namespace MELVALIN.Tests
             WebHeaderCollection headers;
             Assert.Equal("{\"Status\":\"1\",\"Return\":{\"userName\":\"wangwu\",\"userRealName\":\"王五\",\"userIcon\":\"\"}}",
                 SiteFixture.Get(Account + "func=GetLogin&user=wangwu&pwd=pw1&ischeck=true", out headers));
-            Assert.Contains("USER_COOKIE=LmsComName=wangwu&LmsComPwd=pw1", headers["Set-Cookie"]);
+            Assert.Contains("USER_COOKIE=LmsComName=wangwu;", headers["Set-Cookie"]);
+            Assert.DoesNotContain("pw1", headers["Set-Cookie"]);
             Assert.Equal("{\"Status\":\"-1\",\"Return\":\"用户名或密码错误\"}", SiteFixture.Get(Account + "func=GetLogin&user=wangwu&pwd=pw2"));
             Assert.Equal("{\"Status\":\"-1\",\"Return\":\"登录失败\"}", SiteFixture.Get(Account + "func=GetLogin&user=wangwu&pwd="));
         }
 
         [Fact]
-        public void GetRegRegistersAMobileOnce()
+        public void GetRegRegistersAMobileOnceWithItsCode()
         {
-            string reg = Account + "func=GetReg&mobile=13912345678&pwd=pw3&realname=" + Uri.EscapeDataString("赵六");
-            Assert.Equal("{\"Status\":\"1\",\"Return\":\"注册成功\"}", SiteFixture.Get(reg));
+            const string wrongCode = "{\"Status\":\"-1\",\"Return\":\"验证码错误\"}";
+            CookieContainer session = new CookieContainer();
+            string reg = Account + "func=GetReg&mobile=13912345678&pwd=pw3&realname=" + Uri.EscapeDataString("赵六") + "&code=";
+            Assert.Equal(wrongCode, SiteFixture.Get(reg, session));
+            SiteFixture.Get(Account + "func=GetRegMsg&mobile=13912345678", session);
+            string code = SiteFixture.LastMessageTo("13912345678").Substring(17, 6);
+            Assert.Equal(wrongCode, SiteFixture.Get(reg + code));
+            Assert.Equal(wrongCode, SiteFixture.Get(Account + "func=GetReg&mobile=13912345670&pwd=pw3&code=" + code, session));
+            Assert.Equal("{\"Status\":\"1\",\"Return\":\"注册成功\"}", SiteFixture.Get(reg + code, session));
             Assert.Contains("\"userRealName\":\"赵六\"", SiteFixture.Get(Account + "func=GetLogin&user=13912345678&pwd=pw3"));
-            Assert.Equal("{\"Status\":\"0\",\"Return\":\"已注册\"}", SiteFixture.Get(reg));
+            Assert.Equal("{\"Status\":\"0\",\"Return\":\"已注册\"}", SiteFixture.Get(reg + code, session));
             Assert.Equal("{\"Status\":\"-1\",\"Return\":\"注册失败\"}", SiteFixture.Get(Account + "func=GetReg&mobile=13912345679"));
+            Assert.Equal("{\"Status\":\"-1\",\"Return\":\"请输入正确的手机号\"}", SiteFixture.Get(Account + "func=GetReg&mobile=zhaoliu&pwd=pw3&code=" + code, session));
         }
 
         [Fact]

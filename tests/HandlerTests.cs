@@ -1,7 +1,5 @@
+using System;
 using System.Globalization;
-using System.IO;
-using System.Linq;
-using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
 
@@ -18,29 +16,19 @@ namespace MELVALIN.Tests
             Assert.Equal("{\"Status\":\"1\",\"Return\":\"退出成功\"}", SiteFixture.Get(Account + "func=LogOut"));
         }
 
-        /// <summary>
-        /// The last text that the SMS gateway stand-in recorded for a mobile.
-        /// </summary>
-        private static string LastMessageTo(string mobile)
-        {
-            return File.ReadAllLines(Path.Combine(SiteFixture.Root, "run/sms.log")).Last(line => line.StartsWith(mobile + "\t")).Substring(mobile.Length + 1);
-        }
-
         [Fact]
-        public void GetMsgSendsTheCodeItReturns()
+        public void GetMsgSendsACodeWithoutAnsweringIt()
         {
-            Match answer = Regex.Match(SiteFixture.Get(Account + "func=GetMsg&mobile=13811112222"), "^{\"Status\":\"1\",\"Return\":\"(\\d{6})\"}$");
-            Assert.True(answer.Success);
-            Assert.Equal("您好，您的验证码是" + answer.Groups[1].Value + "。", LastMessageTo("13811112222"));
+            Assert.Equal("{\"Status\":\"1\",\"Return\":\"发送成功\"}", SiteFixture.Get(Account + "func=GetMsg&mobile=13811112222"));
+            Assert.Matches("^您好，您的验证码是\\d{6}。$", SiteFixture.LastMessageTo("13811112222"));
             Assert.Equal("{\"Status\":\"-1\",\"Return\":\"请输入正确的手机号\"}", SiteFixture.Get(Account + "func=GetMsg&mobile=1381111222"));
         }
 
         [Fact]
         public void GetRegMsgSendsTheRegistrationText()
         {
-            Match answer = Regex.Match(SiteFixture.Get(Account + "func=GetRegMsg&mobile=13833334444"), "^{\"Status\":\"1\",\"Return\":\"(\\d{6})\"}$");
-            Assert.True(answer.Success);
-            Assert.Equal("欢迎注册远航学苑账号，您的验证码是" + answer.Groups[1].Value + "。", LastMessageTo("13833334444"));
+            Assert.Equal("{\"Status\":\"1\",\"Return\":\"发送成功\"}", SiteFixture.Get(Account + "func=GetRegMsg&mobile=13833334444"));
+            Assert.Matches("^欢迎注册远航学苑账号，您的验证码是\\d{6}。$", SiteFixture.LastMessageTo("13833334444"));
         }
 
         [Fact]
@@ -48,6 +36,7 @@ namespace MELVALIN.Tests
         {
             Assert.Equal("{\"Status\":\"1\",\"Return\":\"1\"}", SiteFixture.Get(Account + "func=CheckLogin&user=exam001&pwd=123456"));
             Assert.Equal("{\"Status\":\"1\",\"Return\":\"0\"}", SiteFixture.Get(Account + "func=CheckLogin&user=exam001&pwd=abc123"));
+            Assert.Equal("{\"Status\":\"1\",\"Return\":\"1\"}", SiteFixture.Get(Account + "func=CheckLogin&user=exam003&pwd=" + Uri.EscapeDataString("li&ming+1")));
         }
 
         [Fact]

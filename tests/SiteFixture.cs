@@ -2,6 +2,7 @@ using System;
 using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using Xunit;
@@ -52,11 +53,12 @@ namespace MELVALIN.Tests
         }
 
         /// <summary>
-        /// GET of a path of the site; the response's headers come back in headers.
+        /// GET of a path of the site, in the session that cookies keep if given; the response's headers come back in headers.
         /// </summary>
-        public static string Get(string path, out WebHeaderCollection headers)
+        public static string Get(string path, out WebHeaderCollection headers, CookieContainer cookies = null)
         {
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(Address + path);
+            request.CookieContainer = cookies;
             using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
             using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
             {
@@ -78,10 +80,18 @@ namespace MELVALIN.Tests
             }
         }
 
-        public static string Get(string path)
+        public static string Get(string path, CookieContainer cookies = null)
         {
             WebHeaderCollection headers;
-            return Get(path, out headers);
+            return Get(path, out headers, cookies);
+        }
+
+        /// <summary>
+        /// The last text that the SMS gateway stand-in recorded for a mobile.
+        /// </summary>
+        public static string LastMessageTo(string mobile)
+        {
+            return File.ReadAllLines(Path.Combine(Root, "run/sms.log")).Last(line => line.StartsWith(mobile + "\t")).Substring(mobile.Length + 1);
         }
     }
 

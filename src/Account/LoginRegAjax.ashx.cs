@@ -57,7 +57,7 @@ namespace MELVALIN
                         ////////////////登录的结束处///////
                         ///////////////检查注册信息//////
                         case "GetReg":
-                            returnStr = GetLogin(context.Request["mobile"], context.Request["pwd"], context.Request["realname"]);
+                            returnStr = GetLogin(context.Request["mobile"], context.Request["pwd"], context.Request["realname"], context.Request["code"]);
                             break;
                         ////////////////检查注册信息的结束处///////
                         //////////////注销登录状态//////
@@ -123,7 +123,10 @@ namespace MELVALIN
                 returnStr = SendMsg.SendSingleMsg(mobile, "您好，您的验证码是" + checkcode + "。");
                 if (Convert.ToInt64(returnStr) > 0)
                 {
-                    returnStr = "{\"Status\":\"1\",\"Return\":\"" + checkcode + "\"}";
+                    //验证码只留在服务器端，注册时核对
+                    HttpContext.Current.Session["CheckMobile"] = mobile;
+                    HttpContext.Current.Session["CheckCode"] = checkcode;
+                    returnStr = "{\"Status\":\"1\",\"Return\":\"发送成功\"}";
                 }
                 else
                 {
@@ -155,7 +158,10 @@ namespace MELVALIN
                 returnStr = SendMsg.SendSingleMsg(mobileStr, "欢迎注册远航学苑账号，您的验证码是" + checkcode + "。");
                 if (Convert.ToInt64(returnStr) > 0)
                 {
-                    returnStr = "{\"Status\":\"1\",\"Return\":\"" + checkcode + "\"}";
+                    //验证码只留在服务器端，注册时核对
+                    HttpContext.Current.Session["CheckMobile"] = mobileStr;
+                    HttpContext.Current.Session["CheckCode"] = checkcode;
+                    returnStr = "{\"Status\":\"1\",\"Return\":\"发送成功\"}";
                 }
                 else
                 {
@@ -184,7 +190,7 @@ namespace MELVALIN
             {
                 //先在网站上验证是否存在该员工号
                 string url = System.Configuration.ConfigurationManager.AppSettings["ExamPortal"] + "/web/Check/CheckCurent.asp";
-                string paramStr = "Field_UserName=" + username + "&Field_PassWord=" + password + "&S_Login=5";
+                string paramStr = "Field_UserName=" + HttpUtility.UrlEncode(username) + "&Field_PassWord=" + HttpUtility.UrlEncode(password) + "&S_Login=5";
                 returnStr = "{\"Status\":\"1\",\"Return\":\"" + GetPostContent(url, paramStr, Encoding.UTF8).Substring(0, 1) + "\"}";
             }
             catch
@@ -265,7 +271,6 @@ namespace MELVALIN
                     if (ischeck)
                     {
                         userCookie.Values.Add("LmsComName", modelTemp.S_Name);
-                        userCookie.Values.Add("LmsComPwd", modelTemp.S_PassWord);
                         userCookie.Expires = DateTime.Now.AddDays(7);
                         HttpContext.Current.Response.Cookies.Add(userCookie);
                     }
@@ -298,12 +303,21 @@ namespace MELVALIN
         /// <param name="mobile"></param>
         /// <param name="password"></param>
         /// <param name="realname"></param>
+        /// <param name="checkcode">发到这个手机号的验证码</param>
         /// <returns></returns>
-        protected string GetLogin(string mobile, string password, string realname)
+        protected string GetLogin(string mobile, string password, string realname, string checkcode)
         {
             string returnStr = string.Empty;
             if (!string.IsNullOrEmpty(mobile) && !string.IsNullOrEmpty(password))
             {
+                if (!IsMobilePhoneNumber(mobile))
+                {
+                    return "{\"Status\":\"-1\",\"Return\":\"请输入正确的手机号\"}";
+                }
+                if (string.IsNullOrEmpty(checkcode) || mobile != HttpContext.Current.Session["CheckMobile"] as string || checkcode != HttpContext.Current.Session["CheckCode"] as string)
+                {
+                    return "{\"Status\":\"-1\",\"Return\":\"验证码错误\"}";
+                }
                 //判断下，是否已经存在了这个手机号
                 DBClass.connString = BuildConfig.connStringLms;
                 string mobileSql = mobile.Replace("'", "''");

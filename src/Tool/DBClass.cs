@@ -1,6 +1,7 @@
 using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
+using System.Web;
 
 namespace TOOL
 {
@@ -9,10 +10,16 @@ namespace TOOL
     /// </summary>
     public static class DBClass
     {
+        private static readonly string defaultConnString = ConfigurationManager.ConnectionStrings["connString"].ConnectionString;
+
         /// <summary>
-        /// 当前使用的连接字符串，默认为 Web.config 中的 connString
+        /// 当前请求使用的连接字符串，默认为 Web.config 中的 connString；改动只对本次请求有效
         /// </summary>
-        public static string connString = ConfigurationManager.ConnectionStrings["connString"].ConnectionString;
+        public static string connString
+        {
+            get { return (HttpContext.Current == null ? null : HttpContext.Current.Items["connString"] as string) ?? defaultConnString; }
+            set { HttpContext.Current.Items["connString"] = value; }
+        }
 
         /// <summary>
         /// 执行语句或存储过程，返回影响的行数；输出参数的值写回 pa
