@@ -57,7 +57,7 @@ namespace MELVALIN
                         ////////////////登录的结束处///////
                         ///////////////检查注册信息//////
                         case "GetReg":
-                            returnStr = GetLogin(context.Request["mobile"], context.Request["pwd"], context.Request["realname"], context.Request["code"]);
+                            returnStr = GetReg(context.Request["mobile"], context.Request["pwd"], context.Request["realname"], context.Request["code"]);
                             break;
                         ////////////////检查注册信息的结束处///////
                         //////////////注销登录状态//////
@@ -305,7 +305,7 @@ namespace MELVALIN
         /// <param name="realname"></param>
         /// <param name="checkcode">发到这个手机号的验证码</param>
         /// <returns></returns>
-        protected string GetLogin(string mobile, string password, string realname, string checkcode)
+        protected string GetReg(string mobile, string password, string realname, string checkcode)
         {
             string returnStr = string.Empty;
             if (!string.IsNullOrEmpty(mobile) && !string.IsNullOrEmpty(password))
