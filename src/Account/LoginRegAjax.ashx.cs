@@ -25,10 +25,10 @@ namespace MELVALIN
             string returnStr = "";
             try
             {
-                string url = context.Request["func"];
-                if (!string.IsNullOrEmpty(url))
+                string func = context.Request["func"];
+                if (!string.IsNullOrEmpty(func))
                 {
-                    switch (url)
+                    switch (func)
                     {
                         ////////获取验证码//////
                         case "GetMsg":

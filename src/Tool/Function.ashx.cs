@@ -24,10 +24,10 @@ namespace MELVALIN
             string returnStr = "";
             try
             {
-                string url = context.Request["func"];
-                if (!string.IsNullOrEmpty(url))
+                string func = context.Request["func"];
+                if (!string.IsNullOrEmpty(func))
                 {
-                    switch (url)
+                    switch (func)
                     {
                         ////////获取用户是否存在//////
                         case "CheckPaperExist":
