@@ -520,8 +520,8 @@ namespace MELVALIN
                 return false;
             }
             //前两位为省份代码
-            string lastTowStr = "11,12,13,14,15,21,22,23,31,32,33,34,35,36,37,41,42,43,44,45,46,50,51,52,53,54,61,62,63,64,65,71,81,82,91,";
-            if (!lastTowStr.Contains(input.Remove(2) + ","))
+            string provinceCodes = "11,12,13,14,15,21,22,23,31,32,33,34,35,36,37,41,42,43,44,45,46,50,51,52,53,54,61,62,63,64,65,71,81,82,91,";
+            if (!provinceCodes.Contains(input.Remove(2) + ","))
             {
                 return false;
             }
@@ -552,8 +552,8 @@ namespace MELVALIN
                 return false;
             }
             //前两位为省份代码
-            string lastTowStr = "11,12,13,14,15,21,22,23,31,32,33,34,35,36,37,41,42,43,44,45,46,50,51,52,53,54,61,62,63,64,65,71,81,82,91,";
-            if (!lastTowStr.Contains(input.Remove(2) + ","))
+            string provinceCodes = "11,12,13,14,15,21,22,23,31,32,33,34,35,36,37,41,42,43,44,45,46,50,51,52,53,54,61,62,63,64,65,71,81,82,91,";
+            if (!provinceCodes.Contains(input.Remove(2) + ","))
             {
                 return false;
             }
@@ -565,17 +565,17 @@ namespace MELVALIN
                 return false;
             }
             //验证码效验
-            string[] validataArrayOne = "1,0,x,9,8,7,6,5,4,3,2".Split(',');
-            string[] validataArrayTwo = "7,9,10,5,8,4,2,1,6,3,7,9,10,5,8,4,2".Split(',');
+            string[] checkDigits = "1,0,x,9,8,7,6,5,4,3,2".Split(',');
+            string[] weights = "7,9,10,5,8,4,2,1,6,3,7,9,10,5,8,4,2".Split(',');
             char[] charArray = input.Remove(17).ToCharArray();
             int sum = 0;
             for (int i = 0; i < 17; i++)
             {
-                sum += int.Parse(validataArrayTwo[i]) * int.Parse(charArray[i].ToString());
+                sum += int.Parse(weights[i]) * int.Parse(charArray[i].ToString());
             }
-            int array = -1;
-            Math.DivRem(sum, 11, out array);//输出余数
-            if (validataArrayOne[array] != input.Substring(17, 1).ToLower())
+            int remainder = -1;
+            Math.DivRem(sum, 11, out remainder);//输出余数
+            if (checkDigits[remainder] != input.Substring(17, 1).ToLower())
             {
                 return false;
             }
