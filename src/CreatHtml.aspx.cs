@@ -31,21 +31,15 @@ namespace MELVALIN
         }
         protected bool CreatePageHtml(int articleID)
         {
-            bool result = false;
-            result = new BuildHtml().CreatePageHtml(articleID);
-            return result;
+            return new BuildHtml().CreatePageHtml(articleID);
         }
         protected bool CreateListHtml(int listID)
         {
-            bool result = false;
-            result = new BuildHtml().CreateListHtml(listID);
-            return result;
+            return new BuildHtml().CreateListHtml(listID);
         }
         protected bool CreateIndexHtml()
         {
-            bool result = false;
-            result = new BuildHtml().CreateIndexHtml();
-            return result;
+            return new BuildHtml().CreateIndexHtml();
         }
     }
 }

@@ -22,9 +22,7 @@ namespace MELVALIN
         }
         protected bool CreateIndexHtml()
         {
-            bool result = false;
-            result = new BuildHtml().CreateIndexHtml();
-            return result;
+            return new BuildHtml().CreateIndexHtml();
         }
     }
 }

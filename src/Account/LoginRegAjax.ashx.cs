@@ -348,11 +348,9 @@ namespace MELVALIN
         /// <returns></returns>
         protected string LogOut()
         {
-            string returnStr = string.Empty;
             HttpContext.Current.Response.Cookies["USER_COOKIE"].Expires = DateTime.Now;
             HttpContext.Current.Session["LmsUserModel"] = null;
-            returnStr = "{\"Status\":\"1\",\"Return\":\"退出成功\"}";
-            return returnStr;
+            return "{\"Status\":\"1\",\"Return\":\"退出成功\"}";
         }
         #endregion
         #region 输入是否为移动电话号码    
