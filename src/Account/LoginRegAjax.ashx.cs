@@ -227,7 +227,7 @@ namespace MELVALIN
                 //返回的是用户ID则登录成功，否则登录失败
                 if (int.Parse(returnStr) > 0)
                 {
-                    LmsStudentModel modelTemp = BuildData.GetStuentModel("S_ID='" + returnStr + "'");
+                    LmsStudentModel modelTemp = BuildData.GetStudentModel("S_ID='" + returnStr + "'");
                     if (modelTemp != null)
                     {
                         //清除以前保存的cookie
@@ -263,7 +263,7 @@ namespace MELVALIN
             string returnStr = string.Empty;
             if (!string.IsNullOrEmpty(username) && !string.IsNullOrEmpty(password))
             {
-                LmsStudentModel modelTemp = BuildData.GetStuentModel("S_Name='" + username.Replace("'", "''") + "' AND S_PassWord='" + password.Replace("'", "''") + "'");
+                LmsStudentModel modelTemp = BuildData.GetStudentModel("S_Name='" + username.Replace("'", "''") + "' AND S_PassWord='" + password.Replace("'", "''") + "'");
                 if (modelTemp != null)
                 {
                     HttpCookie userCookie = new HttpCookie("USER_COOKIE");

@@ -14,7 +14,7 @@ namespace BuildMELVALIN
         /// 取符合条件的第一个学员，没有则返回 null
         /// </summary>
         /// <param name="strWhere">查询条件（SQL）</param>
-        public static LmsStudentModel GetStuentModel(string strWhere)
+        public static LmsStudentModel GetStudentModel(string strWhere)
         {
             DBClass.connString = BuildConfig.connStringLms;
             DataTable dt = DBClass.ExecuteDataTable("select top 1 * from Student where " + strWhere);

@@ -85,7 +85,7 @@ namespace MELVALIN
                 //返回的是用户ID则登录成功，否则登录失败
                 if (int.Parse(returnStr) > 0)
                 {
-                    LmsStudentModel modelTemp = BuildData.GetStuentModel("S_ID='" + returnStr + "'");
+                    LmsStudentModel modelTemp = BuildData.GetStudentModel("S_ID='" + returnStr + "'");
                     string paperIDSql = paperID == null ? null : paperID.Replace("'", "''");
                     DataTable dtTemp = DBClass.ExecuteDataTable("select TestPaAddPeople,TestPaperSubStatus,TestPaBelongProject,(select CT_Belong_CT_ID From Class_Type where Class_Type.CT_ID = New_View_User_TestPaper.TestPaBelongProject) As FarBelongProject from New_View_User_TestPaper where TestPaPKID ='" + paperIDSql + "' And UserPKID = '" + modelTemp.S_ID + "'");
                     //判断试卷表中是否已存在该试卷
